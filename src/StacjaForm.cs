@@ -200,22 +200,24 @@ namespace SmartDeviceProject1
          this.reload_stacja.Tick += new System.EventHandler(this.reload_stacja_Tick);
          this.resize_timer.Tick += new System.EventHandler(this.resize_timer_Tick);
 
-			play_tmp = new System.Drawing.Bitmap("\\Application Data\\Miasto Muzyki\\images\\play.png");
-			play_tmp_on = new System.Drawing.Bitmap("\\Application Data\\Miasto Muzyki\\images\\play_on.png");
+			play_tmp = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/play.png");
+			play_tmp_on = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/play_on.png");
 
-			pause_tmp = new System.Drawing.Bitmap("\\Application Data\\Miasto Muzyki\\images\\pause.png");
-			pause_tmp_on = new System.Drawing.Bitmap("\\Application Data\\Miasto Muzyki\\images\\pause_on.png");
+			pause_tmp = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/pause.png");
+			pause_tmp_on = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/pause_on.png");
 
-			inc_tmp = new System.Drawing.Bitmap("\\Application Data\\Miasto Muzyki\\images\\volinc.png");
-			inc_tmp_on = new System.Drawing.Bitmap("\\Application Data\\Miasto Muzyki\\images\\volinc_on.png");
+			inc_tmp = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/volinc.png");
+			inc_tmp_on = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/volinc_on.png");
 			
-			dec_tmp = new System.Drawing.Bitmap("\\Application Data\\Miasto Muzyki\\images\\voldec.png");
-			dec_tmp_on = new System.Drawing.Bitmap("\\Application Data\\Miasto Muzyki\\images\\voldec_on.png");
+			dec_tmp = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/voldec.png");
+			dec_tmp_on = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/voldec_on.png");
 
 			// form
 			this.SuspendLayout();
 			this.FormBorderStyle = FormBorderStyle.None;
 			this.WindowState = FormWindowState.Normal;
+			this.StartPosition = FormStartPosition.Manual;
+			this.Bounds = new Rectangle(0, 0, w, h);
 
 			this.MinimizeBox = false;
 			this.Menu = this.mainMenu1;
@@ -295,7 +297,7 @@ namespace SmartDeviceProject1
 
 				// player buttons locations properties
 				int pp_w, pp_h, vd_w, distance_between, vt_w;
-            System.Drawing.Bitmap mm_bitmap = new System.Drawing.Bitmap("\\Application Data\\Miasto Muzyki\\images\\mm.png"); 
+            System.Drawing.Bitmap mm_bitmap = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/mm.png"); 
             int mm_height = mm_bitmap.Height;
 
 				if ((w_org == 480) || (w_org == 640)	|| (w_org == 800))	// some constants for 480x640 || 640x480 || 480x800 
@@ -405,7 +407,7 @@ namespace SmartDeviceProject1
 			System.Drawing.Font bold2 = new System.Drawing.Font("Tahoma",7,FontStyle.Regular);
 			System.Drawing.SolidBrush white = new SolidBrush (Color.White);
 			System.Drawing.SolidBrush gold = new SolidBrush (Color.Gold); 
-         System.Drawing.Bitmap mm_bitmap = new System.Drawing.Bitmap("\\Application Data\\Miasto Muzyki\\images\\mm.png"); 
+         System.Drawing.Bitmap mm_bitmap = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/mm.png"); 
 			System.Drawing.Bitmap memoryImage = new System.Drawing.Bitmap(this.ClientSize.Width, this.ClientSize.Height); 
 			Graphics g = System.Drawing.Graphics.FromImage(memoryImage);
 
@@ -1260,7 +1262,7 @@ namespace SmartDeviceProject1
          // calculate locations
 			int vd_x = ((w_org / 2) - pp_w) / 2 + pp_w + ((w_org / 2) - pp_w) / 2;
 			int vol_text_x = vd_x + vd_w + distance_between;
-         System.Drawing.Bitmap mm_bitmap = new System.Drawing.Bitmap("\\Application Data\\Miasto Muzyki\\images\\mm.png"); 
+         System.Drawing.Bitmap mm_bitmap = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/mm.png"); 
          int mm_height = mm_bitmap.Height;
 			int vol_text_y = mm_height + ((h_org - menu_height - mm_height - menu_height - vt_h) / 2);
 
@@ -1326,7 +1328,7 @@ namespace SmartDeviceProject1
 		private void save_volume_setting () 
 		{
 			string file_path, string_volume;
-			file_path = "\\Application Data\\Miasto Muzyki\\volume.txt";
+			file_path = "Application Data/Miasto Muzyki/volume.txt";
 			string_volume = stream_player.settings.volume.ToString();
 
 			using (StreamWriter sw = File.CreateText(file_path))
@@ -1339,7 +1341,7 @@ namespace SmartDeviceProject1
 		{
 			string file_path, string_line = null;
 			int int_volume;
-			file_path = "\\Application Data\\Miasto Muzyki\\volume.txt";
+			file_path = "Application Data/Miasto Muzyki/volume.txt";
 			
 			if (File.Exists(file_path))
 			{

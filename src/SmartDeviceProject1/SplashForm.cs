@@ -45,6 +45,8 @@ namespace SmartDeviceProject1
         {
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
+            this.Bounds = new Rectangle(0, 0, w, h);
             this.TopMost = false;
             // 
             // SplashForm
@@ -107,7 +109,7 @@ namespace SmartDeviceProject1
         }
         private void logo(PaintEventArgs e)
         {
-            Bitmap bm = new Bitmap("\\Application Data\\Miasto Muzyki\\images\\brivaro.png");
+            Bitmap bm = new Bitmap("Application Data/Miasto Muzyki/images/brivaro.png");
             int x = (w-bm.Width) / 2;
             int y = (h-bm.Height) / 2;
             e.Graphics.DrawImage(bm, x, y);

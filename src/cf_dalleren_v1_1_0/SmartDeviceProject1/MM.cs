@@ -527,61 +527,61 @@ namespace SmartDeviceProject1
         
         private void copy_skins_buttons()
     	{
-    		if(!Directory.Exists(@"\Application Data\Miasto Muzyki\images\"))
+    		if(!Directory.Exists(@"Application Data/Miasto Muzyki/images/"))
     		{
-    			Directory.CreateDirectory(@"\Application Data\Miasto Muzyki");
-    			Directory.CreateDirectory(@"\Application Data\Miasto Muzyki\images");
+    			Directory.CreateDirectory(@"Application Data/Miasto Muzyki");
+    			Directory.CreateDirectory(@"Application Data/Miasto Muzyki/images");
     		}
 
-    		if(!File.Exists(@"\Application Data\Miasto Muzyki\images\mm.png"))
+    		if(!File.Exists(@"Application Data/Miasto Muzyki/images/mm.png"))
     		{
     			if(worg == 480 || horg == 480)
     			{
-					File.Copy(@"\Temp\mm_tmp\480\480_brivaro.png", @"\Application Data\Miasto Muzyki\images\brivaro.png");
-					File.Copy(@"\Temp\mm_tmp\480\480_voldec.png", @"\Application Data\Miasto Muzyki\images\voldec.png");
-					File.Copy(@"\Temp\mm_tmp\480\480_voldec_on.png", @"\Application Data\Miasto Muzyki\images\voldec_on.png");
-					File.Copy(@"\Temp\mm_tmp\480\480_volinc.png", @"\Application Data\Miasto Muzyki\images\volinc.png");
-					File.Copy(@"\Temp\mm_tmp\480\480_volinc_on.png", @"\Application Data\Miasto Muzyki\images\volinc_on.png");
-					File.Copy(@"\Temp\mm_tmp\480\480_play.png", @"\Application Data\Miasto Muzyki\images\play.png");
-					File.Copy(@"\Temp\mm_tmp\480\480_play_on.png", @"\Application Data\Miasto Muzyki\images\play_on.png");
-					File.Copy(@"\Temp\mm_tmp\480\480_pause.png", @"\Application Data\Miasto Muzyki\images\pause.png");
-					File.Copy(@"\Temp\mm_tmp\480\480_pause_on.png", @"\Application Data\Miasto Muzyki\images\pause_on.png");
+					File.Copy(@"Temp/mm_tmp/480/480_brivaro.png", @"Application Data/Miasto Muzyki/images/brivaro.png");
+					File.Copy(@"Temp/mm_tmp/480/480_voldec.png", @"Application Data/Miasto Muzyki/images/voldec.png");
+					File.Copy(@"Temp/mm_tmp/480/480_voldec_on.png", @"Application Data/Miasto Muzyki/images/voldec_on.png");
+					File.Copy(@"Temp/mm_tmp/480/480_volinc.png", @"Application Data/Miasto Muzyki/images/volinc.png");
+					File.Copy(@"Temp/mm_tmp/480/480_volinc_on.png", @"Application Data/Miasto Muzyki/images/volinc_on.png");
+					File.Copy(@"Temp/mm_tmp/480/480_play.png", @"Application Data/Miasto Muzyki/images/play.png");
+					File.Copy(@"Temp/mm_tmp/480/480_play_on.png", @"Application Data/Miasto Muzyki/images/play_on.png");
+					File.Copy(@"Temp/mm_tmp/480/480_pause.png", @"Application Data/Miasto Muzyki/images/pause.png");
+					File.Copy(@"Temp/mm_tmp/480/480_pause_on.png", @"Application Data/Miasto Muzyki/images/pause_on.png");
 	        	}
 				else
 				{
-					File.Copy(@"\Temp\mm_tmp\240\240_brivaro.png", @"\Application Data\Miasto Muzyki\images\brivaro.png");
-					File.Copy(@"\Temp\mm_tmp\240\240_voldec.png", @"\Application Data\Miasto Muzyki\images\voldec.png");
-					File.Copy(@"\Temp\mm_tmp\240\240_voldec_on.png", @"\Application Data\Miasto Muzyki\images\voldec_on.png");
-					File.Copy(@"\Temp\mm_tmp\240\240_volinc.png", @"\Application Data\Miasto Muzyki\images\volinc.png");
-					File.Copy(@"\Temp\mm_tmp\240\240_volinc_on.png", @"\Application Data\Miasto Muzyki\images\volinc_on.png");
-					File.Copy(@"\Temp\mm_tmp\240\240_play.png", @"\Application Data\Miasto Muzyki\images\play.png");
-					File.Copy(@"\Temp\mm_tmp\240\240_play_on.png", @"\Application Data\Miasto Muzyki\images\play_on.png");
-					File.Copy(@"\Temp\mm_tmp\240\240_pause.png", @"\Application Data\Miasto Muzyki\images\pause.png");
-					File.Copy(@"\Temp\mm_tmp\240\240_pause_on.png", @"\Application Data\Miasto Muzyki\images\pause_on.png");
+					File.Copy(@"Temp/mm_tmp/240/240_brivaro.png", @"Application Data/Miasto Muzyki/images/brivaro.png");
+					File.Copy(@"Temp/mm_tmp/240/240_voldec.png", @"Application Data/Miasto Muzyki/images/voldec.png");
+					File.Copy(@"Temp/mm_tmp/240/240_voldec_on.png", @"Application Data/Miasto Muzyki/images/voldec_on.png");
+					File.Copy(@"Temp/mm_tmp/240/240_volinc.png", @"Application Data/Miasto Muzyki/images/volinc.png");
+					File.Copy(@"Temp/mm_tmp/240/240_volinc_on.png", @"Application Data/Miasto Muzyki/images/volinc_on.png");
+					File.Copy(@"Temp/mm_tmp/240/240_play.png", @"Application Data/Miasto Muzyki/images/play.png");
+					File.Copy(@"Temp/mm_tmp/240/240_play_on.png", @"Application Data/Miasto Muzyki/images/play_on.png");
+					File.Copy(@"Temp/mm_tmp/240/240_pause.png", @"Application Data/Miasto Muzyki/images/pause.png");
+					File.Copy(@"Temp/mm_tmp/240/240_pause_on.png", @"Application Data/Miasto Muzyki/images/pause_on.png");
 				}
     			
     			if(worg == 480 && horg == 800 || worg == 800 && horg == 480)
     			{
-					File.Copy(@"\Temp\mm_tmp\480\480800_mm.png", @"\Application Data\Miasto Muzyki\images\mm.png");	
+					File.Copy(@"Temp/mm_tmp/480/480800_mm.png", @"Application Data/Miasto Muzyki/images/mm.png");	
     			}
     			else if(worg == 480 && horg == 640 || worg == 640 && horg == 480)
     			{
-    				File.Copy(@"\Temp\mm_tmp\480\480640_mm.png", @"\Application Data\Miasto Muzyki\images\mm.png");
+    				File.Copy(@"Temp/mm_tmp/480/480640_mm.png", @"Application Data/Miasto Muzyki/images/mm.png");
     			}
     			else if(worg == 240 && horg == 320 || worg == 320 && horg == 240)
     			{
-    				File.Copy(@"\Temp\mm_tmp\240\240320_mm.png", @"\Application Data\Miasto Muzyki\images\mm.png");
+    				File.Copy(@"Temp/mm_tmp/240/240320_mm.png", @"Application Data/Miasto Muzyki/images/mm.png");
     			}
     			else if(worg == 240 && horg == 400 || worg == 400 && horg == 240)
     			{
-    				File.Copy(@"\Temp\mm_tmp\240\240400_mm.png", @"\Application Data\Miasto Muzyki\images\mm.png");
+    				File.Copy(@"Temp/mm_tmp/240/240400_mm.png", @"Application Data/Miasto Muzyki/images/mm.png");
     			}
     			
     			//usuwanie
     			  			
-    			String dir480 = @"\Temp\mm_tmp\480\";
-    			String dir240 = @"\Temp\mm_tmp\240\";
-    			String dir = @"\Temp\mm_tmp\";
+    			String dir480 = @"Temp/mm_tmp/480/";
+    			String dir240 = @"Temp/mm_tmp/240/";
+    			String dir = @"Temp/mm_tmp/";
     			
     			foreach(String sFile in Directory.GetFiles(dir480))
 		        {

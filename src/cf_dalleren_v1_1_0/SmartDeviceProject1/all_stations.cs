@@ -38,8 +38,8 @@ namespace SmartDeviceProject1
 		public string file_id = string.Empty;
 		private Bitmap bmp;
 
-		private String src = @"\Application Data\Miasto Muzyki\station images\";
-		private String nofile = @"\Application Data\Miasto Muzyki\station images\album.cache";
+		private String src = @"Application Data/Miasto Muzyki/station images/";
+		private String nofile = @"Application Data/Miasto Muzyki/station images/album.cache";
 		private String prefix = "station";
 
 		private int w = Screen.PrimaryScreen.Bounds.Width;
@@ -264,8 +264,8 @@ namespace SmartDeviceProject1
 				{
 					string[] temp_splitted;
 					string sname = sFile;
-					temp_splitted = sname.Split('\\');
-					sids_local.Add(temp_splitted[4].ToString());
+					temp_splitted = sname.Split('/');
+					sids_local.Add(temp_splitted[3].ToString());
 				}
 
 				for (int k = 0; k < sids_local.Count; k++)
@@ -284,8 +284,8 @@ namespace SmartDeviceProject1
 					string[] temp_splitted;
 					string sname = sFile;
 
-					temp_splitted = sname.Split('\\');
-					sids_local.Add(temp_splitted[4].ToString());
+					temp_splitted = sname.Split('/');
+					sids_local.Add(temp_splitted[3].ToString());
 				}
 
 				for (int k = 0; k < sids.Count; k++)
@@ -361,7 +361,6 @@ namespace SmartDeviceProject1
 			{
 				bmp = new Bitmap(src + sfile);
 				station_logos.Images.Add(bmp);
-				bmp.Dispose();
 			}
 			
 			isdownloaded = true;
