@@ -476,7 +476,12 @@ namespace SmartDeviceProject1
 			}
 			finally
 			{
-            	Application.Exit();
+				if(exit == false)	//zamykanie raz, w watku listy
+				{
+					exit = true;
+					e.Cancel = true;
+					BeginInvoke(new MethodInvoker(Application.Exit));
+				}
 			}
         }
 
@@ -495,6 +500,7 @@ namespace SmartDeviceProject1
 					selected_item_index_ = sic[0];
 					sid = allStations.station_ids[selected_item_index].ToString();
 					Thread stacjaThread = new Thread(new ThreadStart(StartStacja));
+					stacjaThread.IsBackground = true;
 					stacjaThread.Start();
 				}
 				catch(Exception)
