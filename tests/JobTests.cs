@@ -1,0 +1,357 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.WindowsCE.Forms;
+using Microsoft.WindowsMobile.Status;
+using SmartDeviceProject1;
+using Xunit;
+using static MiastoMuzyki.Tests.Device;
+
+namespace MiastoMuzyki.Tests
+{
+	// One test a job of JOBS.md, each through the program as Program and MM join it.
+	public class JobTests
+	{
+		const string Images = "Application Data/Miasto Muzyki/images/";
+		const string Logos = "Application Data/Miasto Muzyki/station images/";
+
+		[Fact]
+		public void J1_FirstStartInstallsTheSkinsOfTheScreenLaterStartCopiesNothing()
+		{
+			using (Device dev = new Device())
+			{
+				dev.Start();
+				Assert.Equal(new[] { "brivaro.png", "mm.png", "pause.png", "pause_on.png", "play.png", "play_on.png", "voldec.png", "voldec_on.png", "volinc.png", "volinc_on.png" },
+					Directory.GetFiles(Images).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+				using (Bitmap mm = new Bitmap(Images + "mm.png"))
+					Assert.Equal(new Size(480, 520), mm.Size);
+				using (Bitmap play = new Bitmap(Images + "play.png"))
+					Assert.Equal(new Size(108, 60), play.Size);
+				Assert.False(Directory.Exists("Temp/mm_tmp"));
+
+				dev.Quit();
+				File.Delete(Images + "play.png");
+				dev.InstallSkins();
+				dev.Start();
+				Assert.False(File.Exists(Images + "play.png"));
+				Assert.True(Directory.Exists("Temp/mm_tmp/480"));
+			}
+		}
+
+		[Fact]
+		public void J2_NoServerGivesNoConnectionUntilItAnswers()
+		{
+			using (Device dev = new Device())
+			{
+				MM mm = (MM)FormatterServices.GetUninitializedObject(typeof(MM));
+				GC.SuppressFinalize(mm);
+				dev.Server.Stop();
+				Assert.False((bool)Call(mm, "detect_connection"));
+				Assert.False((bool)Call(mm, "detect_connection"));
+				dev.ServeStations();
+				Assert.True((bool)Call(mm, "detect_connection"));
+			}
+		}
+
+		[Fact]
+		public void J3_SplashFillsTheScreenWhileLoadingAndClosesWhenTheListIsReady()
+		{
+			using (Device dev = new Device())
+			{
+				SplashForm splash = null;
+				Rectangle bounds = Rectangle.Empty;
+				Thread watch = new Thread(() =>
+				{
+					Until(() => (splash = Static<SplashForm>("splash")) != null && splash.IsHandleCreated);
+					bounds = (Rectangle)OnUi(splash, () => splash.Bounds);
+				});
+				watch.Start();
+				dev.Start();
+				watch.Join();
+				Assert.Equal(Screen.PrimaryScreen.Bounds, bounds);
+				Assert.True(splash.IsDisposed);
+				Assert.True(MM.allStations_.isdownloaded);
+			}
+		}
+
+		[Fact]
+		public void J4_ListShowsEveryStationWithItsLogo()
+		{
+			using (Device dev = new Device())
+			{
+				MM mm = dev.Start();
+				ListView list = Field<ListView>(mm, "listview");
+				object[] shown = (object[])OnUi(mm, () => new object[] {
+					list.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(),
+					list.Items.Cast<ListViewItem>().Select(i => i.ImageIndex).ToArray(),
+					list.SmallImageList.Images.Count, list.SmallImageList.ImageSize });
+				Assert.Equal(dev.Server.Stations.Select(s => s.Name), (string[])shown[0]);
+				Assert.Equal(new[] { 0, 1, 2 }, (int[])shown[1]);
+				Assert.Equal(3, shown[2]);
+				Assert.Equal(new Size(100, 79), shown[3]);
+				Assert.Equal("Lista", Field<MenuItem>(mm, "menu_left").Text);
+				Assert.False(Field<MenuItem>(mm, "menu_left").Enabled);
+				Assert.Equal("Menu", Field<MenuItem>(mm, "menu_right").Text);
+			}
+		}
+
+		[Fact]
+		public void J5_LogosAreCachedDownloadedWhenNewAndDeletedWhenGone()
+		{
+			using (Device dev = new Device())
+			{
+				dev.Start();
+				DateTime old = new DateTime(2000, 1, 1);
+				foreach (string id in new[] { "1", "2", "3" })
+					File.SetLastWriteTime(Logos + "station" + id + ".png", old);
+				dev.Quit();
+				dev.Start();
+				foreach (string id in new[] { "1", "2", "3" })
+					Assert.Equal(old, File.GetLastWriteTime(Logos + "station" + id + ".png"));
+
+				dev.Quit();
+				dev.Server.Stations.RemoveAt(1);
+				dev.Server.Stations.Add(new StationServer.Station { Id = "7", Name = "Radio Nowe", Url = "http://stream.nowe.example/live.wma", Songs = dev.Server.Stations[0].Songs });
+				dev.Start();
+				Assert.Equal(new[] { "station1.png", "station3.png", "station7.png" }, Directory.GetFiles(Logos).Select(Path.GetFileName).OrderBy(n => n));
+				Assert.Equal(old, File.GetLastWriteTime(Logos + "station1.png"));
+				Assert.Equal(old, File.GetLastWriteTime(Logos + "station3.png"));
+				Assert.NotEqual(old, File.GetLastWriteTime(Logos + "station7.png"));
+			}
+		}
+
+		[Fact]
+		public void J6_ATapOpensTheStationAndPlaysItsUrlAndTheListOpensNothingMore()
+		{
+			using (Device dev = new Device())
+			{
+				MM mm = dev.Start();
+				dev.Log();
+				StacjaForm st = dev.Open(1);
+				Assert.Equal("Fala Jazzu", st.Text);
+				Assert.Equal(Screen.PrimaryScreen.WorkingArea, OnUi(st, () => st.Bounds));
+				string log = dev.Log();
+				Assert.Contains("wmp: URL http://stream.fala-jazzu.example/jazz.wma\n", log);
+				Assert.Contains("wmp: play\n", log);
+
+				OnUi(mm, () => Call(mm, "listview_ItemActivate", mm, EventArgs.Empty));
+				Thread.Sleep(500);
+				Assert.Same(st, Static<StacjaForm>("stacja"));
+			}
+		}
+
+		[Fact]
+		public void J7_StationScreenShowsWhatIsPlayingAndReloadsOnItsTimers()
+		{
+			using (Device dev = new Device())
+			{
+				DateTime now = DateTime.Today.AddHours(10).AddSeconds(120);
+				dev.Server.Clock = () => now;
+				dev.Start();
+				StacjaForm st = dev.Open(0);
+				Until(() => Field<string>(st, "okladka_string") != null);
+				Assert.Equal("http://www.music-portal.example/pocket/img/logo2.php?id=1", Field<string>(st, "logo_string"));
+				Assert.Equal("http://www.dalleren.example/pocket/img/okladka.php?id=1&song=1", Field<string>(st, "okladka_string"));
+				Assert.Equal("Trio Rynek", Field<string>(st, "wykonawca_cur"));
+				Assert.Equal("Tramwaj numer 8", Field<string>(st, "tytul_cur"));
+				Assert.Equal("Przystanek (1998)", Field<string>(st, "plyta_cur"));
+				Assert.Equal("10:01   Trio Rynek - Tramwaj numer 8", Field<ArrayList>(st, "wt")[2]);
+
+				now = now.AddSeconds(100);
+				OnUi(st, () => Call(Field<System.Windows.Forms.Timer>(st, "reload_xml"), "OnTick", EventArgs.Empty));
+				OnUi(st, () => Call(Field<System.Windows.Forms.Timer>(st, "reload_stacja"), "OnTick", EventArgs.Empty));
+				Until(() => Field<string>(st, "wykonawca_cur") == "Ola Wiśniewska");
+				Assert.Equal("Zielone światło", Field<string>(st, "plyta_cur"));
+				Assert.Equal("10:03   Ola Wiśniewska - Zielone światło", Field<ArrayList>(st, "wt")[2]);
+			}
+		}
+
+		[Fact]
+		public void J8_PauseStopsThePlayerAndPlayStartsIt()
+		{
+			using (Device dev = new Device())
+			{
+				dev.Start();
+				StacjaForm st = dev.Open(0);
+				dev.Log();
+				Tap(Field<Control>(st, "pause_btn"));
+				Assert.Contains("wmp: stop\n", dev.Log());
+				Assert.True(Shown(st, "play_btn"));
+				Assert.False(Shown(st, "pause_btn"));
+
+				Tap(Field<Control>(st, "play_btn"));
+				Assert.Contains("wmp: play\n", dev.Log());
+				Assert.False(Shown(st, "play_btn"));
+				Assert.True(Shown(st, "pause_btn"));
+			}
+		}
+
+		[Fact]
+		public void J9_VolumeStepsShowPercentAndMuteAtZeroOrOnWycisz()
+		{
+			using (Device dev = new Device())
+			{
+				dev.Start();
+				StacjaForm st = dev.Open(0);
+				Label label = Field<Label>(st, "vol_text");
+				Assert.Equal("50%", VolumeText(st));
+				dev.Log();
+				Tap(Field<Control>(st, "vol_inc_btn"));
+				Assert.Equal("55%", VolumeText(st));
+				Assert.Contains("wmp: volume 56\n", dev.Log());
+
+				Click(st, "menu_right_wycisz");
+				Assert.True(Field<MenuItem>(st, "menu_right_wycisz").Checked);
+				Assert.Equal(Color.Red, label.ForeColor);
+				Assert.Contains("wmp: mute 1\n", dev.Log());
+				Click(st, "menu_right_wycisz");
+				Assert.False(Field<MenuItem>(st, "menu_right_wycisz").Checked);
+				Assert.Equal(Color.White, label.ForeColor);
+				Assert.Contains("wmp: mute 0\n", dev.Log());
+
+				Tap(Field<Control>(st, "vol_dec_btn"));
+				Assert.Equal("51%", VolumeText(st));
+				for (int i = 0; i < 20 && VolumeText(st) != "0%"; i++)
+					Tap(Field<Control>(st, "vol_dec_btn"));
+				Assert.Equal("0%", VolumeText(st));
+				Assert.Equal(Color.Red, label.ForeColor);
+				Assert.True(Field<MenuItem>(st, "menu_right_wycisz").Checked);
+				Assert.EndsWith("wmp: volume 0\nwmp: mute 1\n", dev.Log());
+			}
+		}
+
+		[Fact]
+		public void J10_LeavingSavesTheVolumeAndTheNextStationStartsFromIt()
+		{
+			using (Device dev = new Device())
+			{
+				dev.Start();
+				StacjaForm st = dev.Open(0);
+				Assert.Equal("50%", VolumeText(st));
+				Tap(Field<Control>(st, "vol_inc_btn"));
+				Click(st, "menu_left");
+				Assert.Equal("56", File.ReadAllText("Application Data/Miasto Muzyki/volume.txt").Trim());
+
+				st = dev.Open(1);
+				Assert.Equal("57%", VolumeText(st));
+			}
+		}
+
+		[Fact]
+		public void J11_ListaStopsThePlayerHidesTheStationAndAnotherCanBeOpened()
+		{
+			using (Device dev = new Device())
+			{
+				dev.Start();
+				StacjaForm st = dev.Open(0);
+				dev.Log();
+				Click(st, "menu_left");
+				Assert.Contains("wmp: stop\nwmp: close\n", dev.Log());
+				Assert.True(File.Exists("Application Data/Miasto Muzyki/volume.txt"));
+				Assert.False((bool)OnUi(st, () => st.Visible));
+				Assert.True(st.ishidden);
+
+				StacjaForm other = dev.Open(2);
+				Assert.NotSame(st, other);
+				Assert.Equal("Radio Osiedle", other.Text);
+			}
+		}
+
+		[Fact]
+		public void J12_AboutOpensFromEitherScreenFillsItAndCloses()
+		{
+			using (Device dev = new Device())
+			{
+				MM mm = dev.Start();
+				Click(mm, "menu_right_oprogramie");
+				AboutForm about = null;
+				Until(() => (about = Static<AboutForm>("about")) != null && about.IsHandleCreated);
+				Assert.Equal(Screen.PrimaryScreen.Bounds, OnUi(about, () => about.Bounds));
+				OnUi(mm, () => Call(mm, "CloseAbout"));
+				Assert.True(about.IsDisposed);
+
+				StacjaForm st = dev.Open(0);
+				AboutForm first = about;
+				Click(st, "menu_right_oprogramie");
+				Until(() => (about = Static<AboutForm>("about")) != first && about != null && about.IsHandleCreated);
+				Click(about, "menu_ok");
+				Assert.True(about.IsDisposed);
+			}
+		}
+
+		[Fact]
+		public void J13_ZakonczEndsTheProgramOnEitherScreen()
+		{
+			using (Device dev = new Device())
+			{
+				MM mm = dev.Start();
+				Click(mm, "menu_right_zakoncz");
+				Assert.True(dev.Running.Join(10000));
+
+				dev.Start();
+				StacjaForm st = dev.Open(0);
+				Click(st, "menu_right_zakoncz");
+				Assert.True(dev.Running.Join(10000));
+			}
+		}
+
+		[Fact]
+		public void J14_WylaczEkranAsksForTheIdlePowerState()
+		{
+			using (Device dev = new Device())
+			{
+				dev.Start();
+				StacjaForm st = dev.Open(0);
+				dev.Log();
+				Click(st, "menu_right_wylaczekran");
+				Assert.Contains("coredll: SetSystemPowerState flags=0x100000 options=0x2000\n", dev.Log());
+			}
+		}
+
+		[Fact]
+		public void J15_IncomingCallStopsThePlayer()
+		{
+			using (Device dev = new Device())
+			{
+				dev.Start();
+				StacjaForm st = dev.Open(0);
+				dev.Log();
+				OnUi(st, () => { SystemState.Report(SystemProperty.PhoneIncomingCallerNumber, "600100200"); return null; });
+				Assert.Contains("wmp: stop\n", dev.Log());
+				Assert.True(Shown(st, "play_btn"));
+				Assert.False(Shown(st, "pause_btn"));
+			}
+		}
+
+		// run on a 640x480 screen
+		[Fact]
+		public void J16_Landscape_ShowsAddressesAndTurnsBackToPortrait()
+		{
+			using (Device dev = new Device())
+			{
+				dev.Start();
+				StacjaForm st = dev.Open(0);
+				OnUi(st, () => Call(st, "OnResize", EventArgs.Empty));
+				Assert.False(Field<MenuItem>(st, "menu_left").Enabled);
+				Assert.False(Field<MenuItem>(st, "menu_right").Enabled);
+
+				SystemSettings.ScreenOrientation = ScreenOrientation.Angle90;
+				Thread.Sleep(300);
+				Assert.Equal(ScreenOrientation.Angle90, SystemSettings.ScreenOrientation);
+				Tap(st);
+				Assert.Equal(ScreenOrientation.Angle0, SystemSettings.ScreenOrientation);
+
+				System.Windows.Forms.Timer timer = Field<System.Windows.Forms.Timer>(st, "resize_timer");
+				Assert.Equal(6000, timer.Interval);
+				SystemSettings.ScreenOrientation = ScreenOrientation.Angle90;
+				OnUi(st, () => Call(timer, "OnTick", EventArgs.Empty));
+				Assert.Equal(ScreenOrientation.Angle0, SystemSettings.ScreenOrientation);
+			}
+		}
+	}
+}
