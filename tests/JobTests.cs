@@ -295,8 +295,10 @@ namespace MiastoMuzyki.Tests
 
 				dev.Start();
 				StacjaForm st = dev.Open(0);
+				Thread screen = (Thread)OnUi(st, () => Thread.CurrentThread);
 				Click(st, "menu_right_zakoncz");
 				Assert.True(dev.Running.Join(10000));
+				Assert.True(screen.IsBackground || screen.Join(10000));
 			}
 		}
 

@@ -80,9 +80,9 @@ namespace MiastoMuzyki.Tests
 			using (Device dev = new Device())
 			{
 				dev.Start();
-				File.WriteAllText("Application Data/Miasto Muzyki/volume.txt", "100\n");
+				File.WriteAllText("Application Data/Miasto Muzyki/volume.txt", "92\n");
 				StacjaForm st = dev.Open(0);
-				Assert.Equal("100%", VolumeText(st));
+				Assert.Equal("93%", VolumeText(st));
 				dev.Log();
 				Tap(Field<System.Windows.Forms.Control>(st, "vol_inc_btn"));
 				Assert.Equal("100%", VolumeText(st));
