@@ -111,15 +111,17 @@ namespace MiastoMuzyki.Tests
 		// a tap on the list's station number index
 		public StacjaForm Open(int index)
 		{
+			StacjaForm before = Static<StacjaForm>("stacja"), stacja = null;
+			Until(() => MM.counter == 1);
 			OnUi(List, () =>
 			{
 				foreach (ListViewItem item in Field<ListView>(List, "listview").Items)
 					item.Selected = item.Index == index;
 				return Call(List, "listview_ItemActivate", List, EventArgs.Empty);
 			});
-			StacjaForm before = Static<StacjaForm>("stacja"), stacja = null;
+			// the station screen is up once its Load has started the reload timers
 			Until(() => (stacja = Static<StacjaForm>("stacja")) != before && stacja.IsHandleCreated
-				&& (string)OnUi(stacja, () => Field<Label>(stacja, "vol_text").Text) != "");
+				&& Field<System.Windows.Forms.Timer>(stacja, "reload_stacja").Enabled);
 			forms.Add(stacja);
 			return stacja;
 		}
