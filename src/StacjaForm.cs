@@ -272,7 +272,7 @@ namespace SmartDeviceProject1
 
 				sid = MM.allStations_.station_ids[MM.selected_item_index_].ToString();
 				
-				stationDetails.fill_arr(sid);
+				ReloadXML();
 
 				wykonawca_tytul_text_clear();
 				wykonawca_tytul_text();
@@ -1353,7 +1353,10 @@ namespace SmartDeviceProject1
 							string_line = s;
 						}
 				}
-				int_volume = int.Parse(string_line);
+				if (!int.TryParse(string_line, out int_volume))	// pusty lub uszkodzony plik - glosnosc bez zmian
+				{
+					return;
+				}
 				if (int_volume == 100) 
 				{
 					stream_player.settings.volume = 100;

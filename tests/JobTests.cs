@@ -3,6 +3,9 @@ using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows.Forms;
@@ -40,6 +43,18 @@ namespace MiastoMuzyki.Tests
 				dev.Start();
 				Assert.False(File.Exists(Images + "play.png"));
 				Assert.True(Directory.Exists("Temp/mm_tmp/480"));
+
+				// a screen of none of the listed sizes (480x480): the mm.png of its width, and a later start copies nothing
+				dev.Quit();
+				Directory.Delete(Images, true);
+				MM square = (MM)FormatterServices.GetUninitializedObject(typeof(MM));
+				GC.SuppressFinalize(square);
+				foreach (string side in new[] { "worg", "horg" })
+					typeof(MM).GetField(side, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(square, 480);
+				Call(square, "copy_skins_buttons");
+				using (Bitmap mm = new Bitmap(Images + "mm.png"))
+					Assert.Equal(new Size(480, 520), mm.Size);
+				Call(square, "copy_skins_buttons");
 			}
 		}
 
@@ -77,6 +92,40 @@ namespace MiastoMuzyki.Tests
 				Assert.True(splash.IsDisposed);
 				Assert.True(MM.allStations_.isdownloaded);
 			}
+
+			// a logo that hangs while it downloads and then fails: the splash still answers, the list gets a blank logo in its place
+			using (Device dev = new Device())
+			{
+				TcpListener stall = new TcpListener(IPAddress.Loopback, 0);
+				stall.Start();
+				WebRequest.DefaultWebProxy = new StalledLogo { Rest = WebRequest.DefaultWebProxy, Stall = new Uri("http://127.0.0.1:" + ((IPEndPoint)stall.LocalEndpoint).Port + "/") };
+				bool answered = false;
+				Thread watch = new Thread(() =>
+				{
+					Socket logo = stall.AcceptSocket();
+					Thread.Sleep(600); // a tick of the splash's timer
+					answered = Static<SplashForm>("splash").BeginInvoke(new MethodInvoker(delegate { })).AsyncWaitHandle.WaitOne(3000);
+					stall.Stop();
+					logo.Close();
+				});
+				watch.Start();
+				MM mm = dev.Start();
+				watch.Join();
+				Assert.True(answered);
+				Assert.True(MM.allStations_.isdownloaded);
+				Assert.Equal(3, OnUi(mm, () => Field<ListView>(mm, "listview").SmallImageList.Images.Count));
+				Assert.False(File.Exists(Logos + "station2.png"));
+			}
+		}
+
+		// sends the logo of station 2 to a server that takes the request and does not answer
+		class StalledLogo : IWebProxy
+		{
+			public IWebProxy Rest;
+			public Uri Stall;
+			public ICredentials Credentials { get; set; }
+			public Uri GetProxy(Uri uri) { return uri.PathAndQuery == "/pocket/img/lista.php?id=2" ? Stall : Rest.GetProxy(uri); }
+			public bool IsBypassed(Uri uri) { return false; }
 		}
 
 		[Fact]
@@ -122,6 +171,13 @@ namespace MiastoMuzyki.Tests
 				Assert.Equal(old, File.GetLastWriteTime(Logos + "station1.png"));
 				Assert.Equal(old, File.GetLastWriteTime(Logos + "station3.png"));
 				Assert.NotEqual(old, File.GetLastWriteTime(Logos + "station7.png"));
+
+				// the ids read once more: still one logo a station
+				dev.Quit();
+				all_stations stations = MM.allStations_;
+				stations.get_station_ids();
+				stations.get_station_logos_local();
+				Assert.Equal(3, stations.station_logos.Images.Count);
 			}
 		}
 
@@ -142,6 +198,13 @@ namespace MiastoMuzyki.Tests
 				OnUi(mm, () => Call(mm, "listview_ItemActivate", mm, EventArgs.Empty));
 				Thread.Sleep(500);
 				Assert.Same(st, Static<StacjaForm>("stacja"));
+
+				// what is playing cannot be read: the station plays all the same
+				Click(st, "menu_left");
+				dev.Server.Stop();
+				dev.Log();
+				dev.Open(2);
+				Assert.Contains("wmp: URL http://stream.osiedle.example/pop.wma\nwmp: play\n", dev.Log());
 			}
 		}
 
@@ -239,6 +302,14 @@ namespace MiastoMuzyki.Tests
 
 				st = dev.Open(1);
 				Assert.Equal("57%", VolumeText(st));
+
+				// an empty volume file: the player's own volume, and the station plays
+				Click(st, "menu_left");
+				File.WriteAllText("Application Data/Miasto Muzyki/volume.txt", "");
+				dev.Log();
+				st = dev.Open(2);
+				Assert.Equal("50%", VolumeText(st));
+				Assert.Contains("wmp: play\n", dev.Log());
 			}
 		}
 

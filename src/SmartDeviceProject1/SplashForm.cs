@@ -60,7 +60,6 @@ namespace SmartDeviceProject1
 
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
-            Close();
             base.OnClosing(e);
         }
 
@@ -130,8 +129,13 @@ namespace SmartDeviceProject1
                 int BarPosX = (w - BarWidth) / 2;
                 int Length = (BarWidth - 3) * percentage / 100;
                 Graphics canvas = this.CreateGraphics();
-                canvas.DrawRectangle(new Pen(Color.White), new Rectangle(BarPosX, posY, BarWidth, 12));
-                canvas.FillRectangle(new SolidBrush(Color.LightGray), new Rectangle(BarPosX + 2, posY + 2, Length, 9));
+                Pen pen = new Pen(Color.White);
+                SolidBrush brush = new SolidBrush(Color.LightGray);
+                canvas.DrawRectangle(pen, new Rectangle(BarPosX, posY, BarWidth, 12));
+                canvas.FillRectangle(brush, new Rectangle(BarPosX + 2, posY + 2, Length, 9));
+                brush.Dispose();
+                pen.Dispose();
+                canvas.Dispose();
             }
             else if (w == 240 || h == 240)
             {
@@ -139,8 +143,13 @@ namespace SmartDeviceProject1
                 int BarPosX = (w - BarWidth) / 2;
                 int Length = (BarWidth - 3) * percentage / 100;
                 Graphics canvas = this.CreateGraphics();
-                canvas.DrawRectangle(new Pen(Color.White), new Rectangle((w - BarWidth) / 2, posY, BarWidth, 6));
-                canvas.FillRectangle(new SolidBrush(Color.LightGray), new Rectangle(BarPosX + 2, posY + 2, Length, 3));
+                Pen pen = new Pen(Color.White);
+                SolidBrush brush = new SolidBrush(Color.LightGray);
+                canvas.DrawRectangle(pen, new Rectangle((w - BarWidth) / 2, posY, BarWidth, 6));
+                canvas.FillRectangle(brush, new Rectangle(BarPosX + 2, posY + 2, Length, 3));
+                brush.Dispose();
+                pen.Dispose();
+                canvas.Dispose();
             }
 
         }
@@ -148,7 +157,7 @@ namespace SmartDeviceProject1
         private void stimer_Tick(object sender, EventArgs e)
         {
 
-            while (!MM.allStations_.isdownloaded)
+            if (!MM.allStations_.isdownloaded)
             {
                 
                 

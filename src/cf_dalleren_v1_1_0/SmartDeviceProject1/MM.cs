@@ -582,6 +582,14 @@ namespace SmartDeviceProject1
     			{
     				File.Copy(@"Temp/mm_tmp/240/240400_mm.png", @"Application Data/Miasto Muzyki/images/mm.png");
     			}
+    			else if(worg == 480 || horg == 480)	//inne ekrany - tlo jak przyciski
+    			{
+    				File.Copy(@"Temp/mm_tmp/480/480640_mm.png", @"Application Data/Miasto Muzyki/images/mm.png");
+    			}
+    			else
+    			{
+    				File.Copy(@"Temp/mm_tmp/240/240320_mm.png", @"Application Data/Miasto Muzyki/images/mm.png");
+    			}
     			
     			//usuwanie
     			  			

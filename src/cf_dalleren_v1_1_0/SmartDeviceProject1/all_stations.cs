@@ -145,6 +145,7 @@ namespace SmartDeviceProject1
 		public void get_station_ids()
 		{
 			station_ids.Clear();
+			sids.Clear();
 
 			if(w == 480 || h == 480)
 			{
@@ -359,7 +360,14 @@ namespace SmartDeviceProject1
 
 			foreach (String sfile in sids)
 			{
-				bmp = new Bitmap(src + sfile);
+				if (File.Exists(src + sfile))
+				{
+					bmp = new Bitmap(src + sfile);
+				}
+				else
+				{
+					bmp = new Bitmap(station_logos.ImageSize.Width, station_logos.ImageSize.Height); //nie pobrane - puste, aby indeksy sie zgadzaly
+				}
 				station_logos.Images.Add(bmp);
 			}
 			
