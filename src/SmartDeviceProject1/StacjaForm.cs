@@ -55,7 +55,7 @@ namespace SmartDeviceProject1
 
 		private string sid;
 
-		private get_url2img tmp_bmp;
+		private get_url2img url2img;
 		private System.Drawing.Image tmp_image;
 		private imagebutton vol_dec_btn; 
 		private imagebutton vol_inc_btn;
@@ -112,7 +112,7 @@ namespace SmartDeviceProject1
 			this.play_btn = new imagebutton();
 			this.vol_inc_btn = new imagebutton();
 			this.vol_dec_btn = new imagebutton();
-			this.tmp_bmp = new get_url2img();
+			this.url2img = new get_url2img();
 			this.logo_string = null;
 			this.okladka_string = null;
 
@@ -403,8 +403,8 @@ namespace SmartDeviceProject1
 				tytul_cur_tmp = stationDetails.tytul_arr[2].ToString();
 			}
 
-			System.Drawing.Font normal = new System.Drawing.Font("Tahoma",7,FontStyle.Bold);
-			System.Drawing.Font bold2 = new System.Drawing.Font("Tahoma",7,FontStyle.Regular);
+			System.Drawing.Font bold = new System.Drawing.Font("Tahoma",7,FontStyle.Bold);
+			System.Drawing.Font regular = new System.Drawing.Font("Tahoma",7,FontStyle.Regular);
 			System.Drawing.SolidBrush white = new SolidBrush (Color.White);
 			System.Drawing.SolidBrush gold = new SolidBrush (Color.Gold); 
          System.Drawing.Bitmap mm_bitmap = new System.Drawing.Bitmap("Application Data/Miasto Muzyki/images/mm.png"); 
@@ -418,7 +418,7 @@ namespace SmartDeviceProject1
 
             string mm_www = "www.music-portal.example";
             string brivaro_www = "www.radio-station.example";
-            System.Drawing.Font bold3 = new System.Drawing.Font("Tahoma", 12, FontStyle.Regular);
+            System.Drawing.Font large = new System.Drawing.Font("Tahoma", 12, FontStyle.Regular);
             System.Drawing.SolidBrush white2 = new SolidBrush (Color.White);
 			   System.Drawing.SolidBrush gold2 = new SolidBrush (Color.Gold);
 
@@ -427,26 +427,26 @@ namespace SmartDeviceProject1
 
             int parts = (h_org - menu_height - menu_height) / 6;
 
-            brivaro_size = g.MeasureString(brivaro_www, bold3);
+            brivaro_size = g.MeasureString(brivaro_www, large);
             int brivaro_www_x = (int)brivaro_size.Width;
             int brivaro_www_y = (int)brivaro_size.Height;
             int cb_brivaro_x = (w_org - brivaro_www_x) / 2;
             int cb_brivaro_y = parts * 2;
 
-            mm_size = g.MeasureString(mm_www, bold3);
+            mm_size = g.MeasureString(mm_www, large);
             int mm_www_x = (int)mm_size.Width;
             int mm_www_y = (int)mm_size.Height;
             int cb_mm_x = (w_org - mm_www_x) / 2;
             int cb_mm_y = parts * 4;
 
-            System.Drawing.RectangleF rmfwww = new RectangleF (cb_brivaro_x, cb_brivaro_y, brivaro_www_x, brivaro_www_y);
+            System.Drawing.RectangleF brivarowww = new RectangleF (cb_brivaro_x, cb_brivaro_y, brivaro_www_x, brivaro_www_y);
             System.Drawing.RectangleF mmwww = new RectangleF (cb_mm_x, cb_mm_y, mm_www_x, mm_www_y);
 
 				try
 				{
 					g.Clear(this.BackColor);
-					g.DrawString(brivaro_www, bold3, gold2, rmfwww);
-					g.DrawString(mm_www, bold3, white2, mmwww);
+					g.DrawString(brivaro_www, large, gold2, brivarowww);
+					g.DrawString(mm_www, large, white2, mmwww);
 				}
 				catch (Exception ep)
 				{
@@ -496,7 +496,7 @@ namespace SmartDeviceProject1
 						//logo
 						logo_string = null;
 						logo_string = "http://www.music-portal.example/pocket/img/logo2.php?id=" + sid;
-      				tmp_image = tmp_bmp.get_img (logo_string);
+      				tmp_image = url2img.get_img (logo_string);
 						if (tmp_image != null) 
 						{
 							g.DrawImage(tmp_image, w - tmp_image.Width, 0);
@@ -506,51 +506,51 @@ namespace SmartDeviceProject1
 						//okladka
 						okladka_string = null;
 						okladka_string = stationDetails.okladka_arr[2].ToString();
-	      				tmp_image = tmp_bmp.get_img(okladka_string);
+	      				tmp_image = url2img.get_img(okladka_string);
 						if (tmp_image != null) 
 						{
 							g.DrawImage(tmp_image, 28, 194);
 							tmp_image.Dispose();
 						}
 					
-						g.DrawString(wykonawca_cur, normal, white, red_r1);
-						g.DrawString(tytul_cur, bold2, white, red_r2);
-						g.DrawString(plyta_cur, bold2, white, red_r3);
+						g.DrawString(wykonawca_cur, bold, white, red_r1);
+						g.DrawString(tytul_cur, regular, white, red_r2);
+						g.DrawString(plyta_cur, regular, white, red_r3);
 
 						if (stationDetails.wykonawca_arr.Count == 8)
 						{
-							g.DrawString(wt[0].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[1].ToString(), bold2, white, yellow_r2);
-							g.DrawString(wt[2].ToString(), bold2, gold, yellow_r3);
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r4);
-							g.DrawString(wt[4].ToString(), bold2, white, yellow_r5);
-							g.DrawString(wt[5].ToString(), bold2, white, yellow_r6);
-							g.DrawString(wt[6].ToString(), bold2, white, yellow_r7);
-							g.DrawString(wt[7].ToString(), bold2, white, yellow_r8);
+							g.DrawString(wt[0].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[1].ToString(), regular, white, yellow_r2);
+							g.DrawString(wt[2].ToString(), regular, gold, yellow_r3);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r4);
+							g.DrawString(wt[4].ToString(), regular, white, yellow_r5);
+							g.DrawString(wt[5].ToString(), regular, white, yellow_r6);
+							g.DrawString(wt[6].ToString(), regular, white, yellow_r7);
+							g.DrawString(wt[7].ToString(), regular, white, yellow_r8);
 						}
 						else if (stationDetails.wykonawca_arr.Count == 7 || stationDetails.wykonawca_arr.Count == 6)
 						{
-							g.DrawString(wt[1].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[2].ToString(), bold2, white, yellow_r2);
-							g.DrawString(wt[3].ToString(), bold2, gold, yellow_r3);
-							g.DrawString(wt[4].ToString(), bold2, white, yellow_r4);
-							g.DrawString(wt[5].ToString(), bold2, white, yellow_r5);
-							g.DrawString(wt[6].ToString(), bold2, white, yellow_r6);
-							g.DrawString(wt[7].ToString(), bold2, white, yellow_r7);
+							g.DrawString(wt[1].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[2].ToString(), regular, white, yellow_r2);
+							g.DrawString(wt[3].ToString(), regular, gold, yellow_r3);
+							g.DrawString(wt[4].ToString(), regular, white, yellow_r4);
+							g.DrawString(wt[5].ToString(), regular, white, yellow_r5);
+							g.DrawString(wt[6].ToString(), regular, white, yellow_r6);
+							g.DrawString(wt[7].ToString(), regular, white, yellow_r7);
 						}
 						else if (stationDetails.wykonawca_arr.Count == 5 || stationDetails.wykonawca_arr.Count == 4)
 						{
-							g.DrawString(wt[2].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r2);
-							g.DrawString(wt[4].ToString(), bold2, gold, yellow_r3);
-							g.DrawString(wt[5].ToString(), bold2, white, yellow_r4);
-							g.DrawString(wt[6].ToString(), bold2, white, yellow_r5);
+							g.DrawString(wt[2].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r2);
+							g.DrawString(wt[4].ToString(), regular, gold, yellow_r3);
+							g.DrawString(wt[5].ToString(), regular, white, yellow_r4);
+							g.DrawString(wt[6].ToString(), regular, white, yellow_r5);
 						}
 						else if (stationDetails.wykonawca_arr.Count == 3)
 						{
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[4].ToString(), bold2, white, yellow_r2);
-							g.DrawString(wt[5].ToString(), bold2, gold, yellow_r3);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[4].ToString(), regular, white, yellow_r2);
+							g.DrawString(wt[5].ToString(), regular, gold, yellow_r3);
 						}
 					} 
 					catch (Exception ep) 
@@ -593,7 +593,7 @@ namespace SmartDeviceProject1
 						//logo
 						logo_string = null;
 						logo_string = "http://www.music-portal.example/pocket/img/logo2.php?id=" + sid;
-						tmp_image = tmp_bmp.get_img (logo_string);
+						tmp_image = url2img.get_img (logo_string);
 						if (tmp_image != null) 
 						{
 							g.DrawImage(tmp_image, w - tmp_image.Width, 0);
@@ -603,7 +603,7 @@ namespace SmartDeviceProject1
 						//okladka
 						okladka_string = null;
 						okladka_string = stationDetails.okladka_arr[2].ToString();
-	      				tmp_image = tmp_bmp.get_img(okladka_string);
+	      				tmp_image = url2img.get_img(okladka_string);
 						if (tmp_image != null) 
 						{
 							g.DrawImage(tmp_image, 28, 194);
@@ -611,36 +611,36 @@ namespace SmartDeviceProject1
 						}
 
 
-						g.DrawString(wykonawca_cur, normal, white, red_r1);
-						g.DrawString(tytul_cur, bold2, white, red_r2);
-						g.DrawString(plyta_cur, bold2, white, red_r3);
+						g.DrawString(wykonawca_cur, bold, white, red_r1);
+						g.DrawString(tytul_cur, regular, white, red_r2);
+						g.DrawString(plyta_cur, regular, white, red_r3);
 
 						if (stationDetails.wykonawca_arr.Count == 8)
 						{
-							g.DrawString(wt[1].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[2].ToString(), bold2, gold, yellow_r2);
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r3);
-							g.DrawString(wt[4].ToString(), bold2, white, yellow_r4);
+							g.DrawString(wt[1].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[2].ToString(), regular, gold, yellow_r2);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r3);
+							g.DrawString(wt[4].ToString(), regular, white, yellow_r4);
 						}
 						else if (stationDetails.wykonawca_arr.Count == 7 || stationDetails.wykonawca_arr.Count == 6)
 						{
-							g.DrawString(wt[2].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[3].ToString(), bold2, gold, yellow_r2);
-							g.DrawString(wt[4].ToString(), bold2, white, yellow_r3);
-							g.DrawString(wt[5].ToString(), bold2, white, yellow_r4);
+							g.DrawString(wt[2].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[3].ToString(), regular, gold, yellow_r2);
+							g.DrawString(wt[4].ToString(), regular, white, yellow_r3);
+							g.DrawString(wt[5].ToString(), regular, white, yellow_r4);
 						}
 						else if (stationDetails.wykonawca_arr.Count == 5 || stationDetails.wykonawca_arr.Count == 4)
 						{
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[4].ToString(), bold2, gold, yellow_r2);
-							g.DrawString(wt[5].ToString(), bold2, white, yellow_r3);
-							g.DrawString(wt[6].ToString(), bold2, white, yellow_r4);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[4].ToString(), regular, gold, yellow_r2);
+							g.DrawString(wt[5].ToString(), regular, white, yellow_r3);
+							g.DrawString(wt[6].ToString(), regular, white, yellow_r4);
 						}
 						else if (stationDetails.wykonawca_arr.Count == 3)
 						{
-							g.DrawString(wt[2].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r2);
-							g.DrawString(wt[4].ToString(), bold2, gold, yellow_r3);
+							g.DrawString(wt[2].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r2);
+							g.DrawString(wt[4].ToString(), regular, gold, yellow_r3);
 						}
 					} 
 					catch (Exception ep) 
@@ -683,7 +683,7 @@ namespace SmartDeviceProject1
 						//logo
 						logo_string = null;
 						logo_string = "http://www.music-portal.example/pocket/img/logo.php?id=" + sid;
-						tmp_image = tmp_bmp.get_img (logo_string);
+						tmp_image = url2img.get_img (logo_string);
 						if (tmp_image != null) 
 						{
 							g.DrawImage(tmp_image, w - tmp_image.Width, 0);
@@ -693,43 +693,43 @@ namespace SmartDeviceProject1
 						//okladka
 						okladka_string = null;
 						okladka_string = stationDetails.okladka_arr[2].ToString();
-	      				tmp_image = tmp_bmp.get_img(okladka_string);
+	      				tmp_image = url2img.get_img(okladka_string);
 						if (tmp_image != null) 
 						{
 							g.DrawImage(tmp_image, 14, 97);
 							tmp_image.Dispose();
 						}
 
-						g.DrawString(wykonawca_cur, normal, white, red_r1);
-						g.DrawString(tytul_cur, bold2, white, red_r2);
-						g.DrawString(plyta_cur, bold2, white, red_r3);
+						g.DrawString(wykonawca_cur, bold, white, red_r1);
+						g.DrawString(tytul_cur, regular, white, red_r2);
+						g.DrawString(plyta_cur, regular, white, red_r3);
 
 						if (stationDetails.wykonawca_arr.Count == 8)
 						{
-							g.DrawString(wt[1].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[2].ToString(), bold2, gold, yellow_r2);
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r3);
-							g.DrawString(wt[4].ToString(), bold2, white, yellow_r4);
+							g.DrawString(wt[1].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[2].ToString(), regular, gold, yellow_r2);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r3);
+							g.DrawString(wt[4].ToString(), regular, white, yellow_r4);
 						}
 						else if (stationDetails.wykonawca_arr.Count == 7 || stationDetails.wykonawca_arr.Count == 6)
 						{
-							g.DrawString(wt[2].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[3].ToString(), bold2, gold, yellow_r2);
-							g.DrawString(wt[4].ToString(), bold2, white, yellow_r3);
-							g.DrawString(wt[5].ToString(), bold2, white, yellow_r4);
+							g.DrawString(wt[2].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[3].ToString(), regular, gold, yellow_r2);
+							g.DrawString(wt[4].ToString(), regular, white, yellow_r3);
+							g.DrawString(wt[5].ToString(), regular, white, yellow_r4);
 						}
 						else if (stationDetails.wykonawca_arr.Count == 5 || stationDetails.wykonawca_arr.Count == 4)
 						{
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[4].ToString(), bold2, gold, yellow_r2);
-							g.DrawString(wt[5].ToString(), bold2, white, yellow_r3);
-							g.DrawString(wt[6].ToString(), bold2, white, yellow_r4);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[4].ToString(), regular, gold, yellow_r2);
+							g.DrawString(wt[5].ToString(), regular, white, yellow_r3);
+							g.DrawString(wt[6].ToString(), regular, white, yellow_r4);
 						}
 						else if (stationDetails.wykonawca_arr.Count == 3)
 						{
-							g.DrawString(wt[2].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r2);
-							g.DrawString(wt[4].ToString(), bold2, gold, yellow_r3);
+							g.DrawString(wt[2].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r2);
+							g.DrawString(wt[4].ToString(), regular, gold, yellow_r3);
 						}
 					} 
 					catch (Exception ep) 
@@ -775,7 +775,7 @@ namespace SmartDeviceProject1
 						//logo
 						logo_string = null;
 						logo_string = "http://www.music-portal.example/pocket/img/logo.php?id=" + sid;
-						tmp_image = tmp_bmp.get_img (logo_string);
+						tmp_image = url2img.get_img (logo_string);
 						if (tmp_image != null) 
 						{
 							g.DrawImage(tmp_image, w - tmp_image.Width, 0);
@@ -785,51 +785,51 @@ namespace SmartDeviceProject1
 						//okladka
 						okladka_string = null;
 						okladka_string = stationDetails.okladka_arr[2].ToString();
-	      				tmp_image = tmp_bmp.get_img(okladka_string);
+	      				tmp_image = url2img.get_img(okladka_string);
 						if (tmp_image != null) 
 						{
 							g.DrawImage(tmp_image, 14, 97);
 							tmp_image.Dispose();
 						}
 
-						g.DrawString(wykonawca_cur, normal, white, red_r1);
-						g.DrawString(tytul_cur, bold2, white, red_r2);
-						g.DrawString(plyta_cur, bold2, white, red_r3);
+						g.DrawString(wykonawca_cur, bold, white, red_r1);
+						g.DrawString(tytul_cur, regular, white, red_r2);
+						g.DrawString(plyta_cur, regular, white, red_r3);
 
 						if (stationDetails.wykonawca_arr.Count == 8)
 						{
-							g.DrawString(wt[0].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[1].ToString(), bold2, white, yellow_r2);
-							g.DrawString(wt[2].ToString(), bold2, gold, yellow_r3);
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r4);
-							g.DrawString(wt[4].ToString(), bold2, white, yellow_r5);
-							g.DrawString(wt[5].ToString(), bold2, white, yellow_r6);
-							g.DrawString(wt[6].ToString(), bold2, white, yellow_r7);
-							g.DrawString(wt[7].ToString(), bold2, white, yellow_r8);
+							g.DrawString(wt[0].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[1].ToString(), regular, white, yellow_r2);
+							g.DrawString(wt[2].ToString(), regular, gold, yellow_r3);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r4);
+							g.DrawString(wt[4].ToString(), regular, white, yellow_r5);
+							g.DrawString(wt[5].ToString(), regular, white, yellow_r6);
+							g.DrawString(wt[6].ToString(), regular, white, yellow_r7);
+							g.DrawString(wt[7].ToString(), regular, white, yellow_r8);
 						}
 						else if (stationDetails.wykonawca_arr.Count == 7 || (stationDetails.wykonawca_arr.Count == 6))
 						{
-							g.DrawString(wt[1].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[2].ToString(), bold2, white, yellow_r2);
-							g.DrawString(wt[3].ToString(), bold2, gold, yellow_r3);
-							g.DrawString(wt[4].ToString(), bold2, white, yellow_r4);
-							g.DrawString(wt[5].ToString(), bold2, white, yellow_r5);
-							g.DrawString(wt[6].ToString(), bold2, white, yellow_r6);
-							g.DrawString(wt[7].ToString(), bold2, white, yellow_r7);
+							g.DrawString(wt[1].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[2].ToString(), regular, white, yellow_r2);
+							g.DrawString(wt[3].ToString(), regular, gold, yellow_r3);
+							g.DrawString(wt[4].ToString(), regular, white, yellow_r4);
+							g.DrawString(wt[5].ToString(), regular, white, yellow_r5);
+							g.DrawString(wt[6].ToString(), regular, white, yellow_r6);
+							g.DrawString(wt[7].ToString(), regular, white, yellow_r7);
 						}
 						else if ((stationDetails.wykonawca_arr.Count == 5) || (stationDetails.wykonawca_arr.Count == 4))
 						{
-							g.DrawString(wt[2].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r2);
-							g.DrawString(wt[4].ToString(), bold2, gold, yellow_r3);
-							g.DrawString(wt[5].ToString(), bold2, white, yellow_r4);
-							g.DrawString(wt[6].ToString(), bold2, white, yellow_r5);
+							g.DrawString(wt[2].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r2);
+							g.DrawString(wt[4].ToString(), regular, gold, yellow_r3);
+							g.DrawString(wt[5].ToString(), regular, white, yellow_r4);
+							g.DrawString(wt[6].ToString(), regular, white, yellow_r5);
 						}
 						else if (stationDetails.wykonawca_arr.Count == 3)
 						{
-							g.DrawString(wt[3].ToString(), bold2, white, yellow_r1);
-							g.DrawString(wt[4].ToString(), bold2, white, yellow_r2);
-							g.DrawString(wt[5].ToString(), bold2, gold, yellow_r3);
+							g.DrawString(wt[3].ToString(), regular, white, yellow_r1);
+							g.DrawString(wt[4].ToString(), regular, white, yellow_r2);
+							g.DrawString(wt[5].ToString(), regular, gold, yellow_r3);
 						}
 					} 
 					catch (Exception ep) 
@@ -843,7 +843,7 @@ namespace SmartDeviceProject1
 
             	string mm_www = "www.music-portal.example";
             	string brivaro_www = "www.radio-station.example";
-            	System.Drawing.Font bold3 = new System.Drawing.Font("Tahoma", 12, FontStyle.Regular);
+            	System.Drawing.Font large = new System.Drawing.Font("Tahoma", 12, FontStyle.Regular);
             	System.Drawing.SolidBrush white2 = new SolidBrush (Color.White);
 			   	System.Drawing.SolidBrush gold2 = new SolidBrush (Color.Gold);
 
@@ -852,27 +852,27 @@ namespace SmartDeviceProject1
 
             	int parts = (h_org - menu_height - menu_height) / 6;
 
-            	brivaro_size = g.MeasureString(brivaro_www, bold3);
+            	brivaro_size = g.MeasureString(brivaro_www, large);
             	int brivaro_www_x = (int)brivaro_size.Width;
             	int brivaro_www_y = (int)brivaro_size.Height;
             	int cb_brivaro_x = (w_org - brivaro_www_x) / 2;
             	int cb_brivaro_y = parts * 2;
 
-            	mm_size = g.MeasureString(mm_www, bold3);
+            	mm_size = g.MeasureString(mm_www, large);
             	int mm_www_x = (int)mm_size.Width;
             	int mm_www_y = (int)mm_size.Height;
             	int cb_mm_x = (w_org - mm_www_x) / 2;
             	int cb_mm_y = parts * 4;
 
-            	System.Drawing.RectangleF rmfwww = new RectangleF (cb_brivaro_x, cb_brivaro_y, brivaro_www_x, brivaro_www_y);
+            	System.Drawing.RectangleF brivarowww = new RectangleF (cb_brivaro_x, cb_brivaro_y, brivaro_www_x, brivaro_www_y);
             	System.Drawing.RectangleF mmwww = new RectangleF (cb_mm_x, cb_mm_y, mm_www_x, mm_www_y);
 
 
 					try										
 					{
 						g.Clear(this.BackColor);
-                  g.DrawString(brivaro_www, bold3, gold2, rmfwww);
-   					g.DrawString(mm_www, bold3, white2, mmwww);
+                  g.DrawString(brivaro_www, large, gold2, brivarowww);
+   					g.DrawString(mm_www, large, white2, mmwww);
 					}
 					catch (Exception ep)
 					{

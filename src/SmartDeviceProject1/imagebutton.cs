@@ -115,9 +115,7 @@ namespace SmartDeviceProject1
         {
 
             Bitmap bmp = new Bitmap(image);
-            Color HQKColor = bmp.GetPixel(0, 0);
-
-            return HQKColor; 
+            return bmp.GetPixel(0, 0);
         }
         
 
