@@ -41,7 +41,7 @@ namespace SmartDeviceProject1
             
 			if(isconnected)
 			{
-				if(response.StatusDescription.ToString() == HttpStatusCode.OK.ToString())
+				if(response.StatusDescription == HttpStatusCode.OK.ToString())
 				{
 					allStations.get_station_ids();
 					allStations.check_station_ids();
@@ -78,7 +78,7 @@ namespace SmartDeviceProject1
 				Application.Exit();
 			}
 			
-			if((isconnected == true) && ((response.StatusDescription.ToString() == HttpStatusCode.OK.ToString()) == true))
+			if((isconnected == true) && (response.StatusDescription == HttpStatusCode.OK.ToString()))
 			{
 				allStations.get_station_ids();
 				allStations.check_station_ids();

@@ -95,9 +95,7 @@ namespace SmartDeviceProject1
         {
             Font font = new Font("Tahoma", size, FontStyle.Regular);
             SolidBrush solidBrush = new SolidBrush(color);
-            SizeF size1;
-            size1 = new SizeF();
-            size1 = e.Graphics.MeasureString(text, font);
+            SizeF size1 = e.Graphics.MeasureString(text, font);
             
 
             int x = (int)(w - size1.Width) / 2;

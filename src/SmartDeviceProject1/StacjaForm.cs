@@ -292,7 +292,7 @@ namespace SmartDeviceProject1
 				}
 
 				string address = MM.allStations_.station_urls[MM.selected_item_index_].ToString();
-				stream_player.URL = (string)address;
+				stream_player.URL = address;
 				stream_player.controls.play(); 
 
 				// player buttons locations properties
@@ -422,18 +422,15 @@ namespace SmartDeviceProject1
             System.Drawing.SolidBrush white2 = new SolidBrush (Color.White);
 			   System.Drawing.SolidBrush gold2 = new SolidBrush (Color.Gold);
 
-            SizeF mm_size = new SizeF();
-            SizeF brivaro_size = new SizeF();
-
             int parts = (h_org - menu_height - menu_height) / 6;
 
-            brivaro_size = g.MeasureString(brivaro_www, large);
+            SizeF brivaro_size = g.MeasureString(brivaro_www, large);
             int brivaro_www_x = (int)brivaro_size.Width;
             int brivaro_www_y = (int)brivaro_size.Height;
             int cb_brivaro_x = (w_org - brivaro_www_x) / 2;
             int cb_brivaro_y = parts * 2;
 
-            mm_size = g.MeasureString(mm_www, large);
+            SizeF mm_size = g.MeasureString(mm_www, large);
             int mm_www_x = (int)mm_size.Width;
             int mm_www_y = (int)mm_size.Height;
             int cb_mm_x = (w_org - mm_www_x) / 2;
@@ -494,7 +491,6 @@ namespace SmartDeviceProject1
                   g.DrawImage(mm_bitmap, 0, 0);
 						
 						//logo
-						logo_string = null;
 						logo_string = "http://www.music-portal.example/pocket/img/logo2.php?id=" + sid;
       				tmp_image = url2img.get_img (logo_string);
 						if (tmp_image != null) 
@@ -504,7 +500,6 @@ namespace SmartDeviceProject1
 						}
 
 						//okladka
-						okladka_string = null;
 						okladka_string = stationDetails.okladka_arr[2].ToString();
 	      				tmp_image = url2img.get_img(okladka_string);
 						if (tmp_image != null) 
@@ -591,7 +586,6 @@ namespace SmartDeviceProject1
                   g.DrawImage(mm_bitmap, 0, 0);
 
 						//logo
-						logo_string = null;
 						logo_string = "http://www.music-portal.example/pocket/img/logo2.php?id=" + sid;
 						tmp_image = url2img.get_img (logo_string);
 						if (tmp_image != null) 
@@ -601,7 +595,6 @@ namespace SmartDeviceProject1
 						}
 
 						//okladka
-						okladka_string = null;
 						okladka_string = stationDetails.okladka_arr[2].ToString();
 	      				tmp_image = url2img.get_img(okladka_string);
 						if (tmp_image != null) 
@@ -681,7 +674,6 @@ namespace SmartDeviceProject1
                   g.DrawImage(mm_bitmap, 0, 0);
 
 						//logo
-						logo_string = null;
 						logo_string = "http://www.music-portal.example/pocket/img/logo.php?id=" + sid;
 						tmp_image = url2img.get_img (logo_string);
 						if (tmp_image != null) 
@@ -691,7 +683,6 @@ namespace SmartDeviceProject1
 						}
 
 						//okladka
-						okladka_string = null;
 						okladka_string = stationDetails.okladka_arr[2].ToString();
 	      				tmp_image = url2img.get_img(okladka_string);
 						if (tmp_image != null) 
@@ -773,7 +764,6 @@ namespace SmartDeviceProject1
                   g.DrawImage(mm_bitmap, 0, 0);
 
 						//logo
-						logo_string = null;
 						logo_string = "http://www.music-portal.example/pocket/img/logo.php?id=" + sid;
 						tmp_image = url2img.get_img (logo_string);
 						if (tmp_image != null) 
@@ -783,7 +773,6 @@ namespace SmartDeviceProject1
 						}
 
 						//okladka
-						okladka_string = null;
 						okladka_string = stationDetails.okladka_arr[2].ToString();
 	      				tmp_image = url2img.get_img(okladka_string);
 						if (tmp_image != null) 
@@ -847,18 +836,15 @@ namespace SmartDeviceProject1
             	System.Drawing.SolidBrush white2 = new SolidBrush (Color.White);
 			   	System.Drawing.SolidBrush gold2 = new SolidBrush (Color.Gold);
 
-            	SizeF mm_size = new SizeF();
-            	SizeF brivaro_size = new SizeF();
-
             	int parts = (h_org - menu_height - menu_height) / 6;
 
-            	brivaro_size = g.MeasureString(brivaro_www, large);
+            	SizeF brivaro_size = g.MeasureString(brivaro_www, large);
             	int brivaro_www_x = (int)brivaro_size.Width;
             	int brivaro_www_y = (int)brivaro_size.Height;
             	int cb_brivaro_x = (w_org - brivaro_www_x) / 2;
             	int cb_brivaro_y = parts * 2;
 
-            	mm_size = g.MeasureString(mm_www, large);
+            	SizeF mm_size = g.MeasureString(mm_www, large);
             	int mm_www_x = (int)mm_size.Width;
             	int mm_www_y = (int)mm_size.Height;
             	int cb_mm_x = (w_org - mm_www_x) / 2;
@@ -909,12 +895,8 @@ namespace SmartDeviceProject1
 
 		private SizeF MeasureStringMin(PaintEventArgs e, string text)
 		{
-			string drawString = text;
 			Font drawFont = new System.Drawing.Font("Tahoma", 8, FontStyle.Regular);
-			SizeF stringSize = new SizeF();
-			stringSize = e.Graphics.MeasureString(drawString, drawFont);
-
-			return stringSize;
+			return e.Graphics.MeasureString(text, drawFont);
 		}
 
 		public void ShowMe(object o, System.EventArgs e) 

@@ -176,7 +176,7 @@ namespace SmartDeviceProject1
 					{
 						station_id = reader.GetAttribute("id");
 						station_ids.Add(station_id);
-						sids.Add("station" + station_id + ".png");
+						sids.Add(prefix + station_id + ".png");
 
 						while (reader.Read())
 						{
@@ -202,7 +202,7 @@ namespace SmartDeviceProject1
 			mystream = null;
 			wresp = null;
 
-			string plik = prefix + stationId.ToString() + ".png";
+			string plik = prefix + stationId + ".png";
 			if (Path.GetFileName(plik) != plik)
 			{
 				return;
@@ -263,10 +263,8 @@ namespace SmartDeviceProject1
 
 				foreach (String sFile in Directory.GetFiles(src))
 				{
-					string[] temp_splitted;
-					string sname = sFile;
-					temp_splitted = sname.Split('/');
-					sids_local.Add(temp_splitted[3].ToString());
+					string[] temp_splitted = sFile.Split('/');
+					sids_local.Add(temp_splitted[3]);
 				}
 
 				for (int k = 0; k < sids_local.Count; k++)
@@ -282,11 +280,8 @@ namespace SmartDeviceProject1
 			
 				foreach (String sFile in Directory.GetFiles(src))
 				{
-					string[] temp_splitted;
-					string sname = sFile;
-
-					temp_splitted = sname.Split('/');
-					sids_local.Add(temp_splitted[3].ToString());
+					string[] temp_splitted = sFile.Split('/');
+					sids_local.Add(temp_splitted[3]);
 				}
 
 				for (int k = 0; k < sids.Count; k++)

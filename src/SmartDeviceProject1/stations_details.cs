@@ -46,8 +46,7 @@ namespace SmartDeviceProject1
                 string OKLADKA = string.Empty;
 
                 int width, height;
-                Rectangle scrBounds = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-                width = scrBounds.Width;
+                width = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
                 height = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height;
                 if ((width == 480)||(height == 480))
                 {
@@ -98,7 +97,7 @@ namespace SmartDeviceProject1
                             {
                                 START = reader.ReadString();
                                 string[] s1 = START.Split('-', ' ', ':');
-                                string s2 = s1[3].ToString() + ":" + s1[4].ToString() + "  ";
+                                string s2 = s1[3] + ":" + s1[4] + "  ";
                                 start_arr.Add(s2);
                             }
                             else if ((reader.Name == "station") & (reader.NodeType == XmlNodeType.EndElement))
