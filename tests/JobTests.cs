@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -70,6 +71,26 @@ namespace MiastoMuzyki.Tests
 				Assert.False((bool)Call(mm, "detect_connection"));
 				dev.ServeStations();
 				Assert.True((bool)Call(mm, "detect_connection"));
+			}
+
+			// the server gone while the list loads: the same message, then the program ends
+			using (Device dev = new Device())
+			{
+				MM mm = null;
+				Thread program = new Thread(() => { mm = new MM(); Application.Run(mm); });
+				program.Start();
+				Until(() => Static<SplashForm>("splash") != null);
+				dev.Server.Stop();
+				Form message = null;
+				Until(() => (message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "BRIVARO FM Miasto Muzyki")) != null);
+				message.Invoke(new MethodInvoker(message.Close));
+				Until(() => mm != null);
+				Assert.True(Field<bool>(mm, "exit"));
+				// Mono posts the quit to the process's first window thread, which in this test host may be gone
+				Until(() => !program.IsAlive || mm.IsHandleCreated);
+				if (program.IsAlive)
+					mm.Invoke(new MethodInvoker(mm.Dispose));
+				Assert.True(program.Join(10000));
 			}
 		}
 
@@ -172,10 +193,11 @@ namespace MiastoMuzyki.Tests
 				Assert.Equal(old, File.GetLastWriteTime(Logos + "station3.png"));
 				Assert.NotEqual(old, File.GetLastWriteTime(Logos + "station7.png"));
 
-				// the ids read once more: still one logo a station
+				// the ids read once more: every logo is there, and still one logo a station
 				dev.Quit();
 				all_stations stations = MM.allStations_;
 				stations.get_station_ids();
+				Assert.True(stations.check_station_ids());
 				stations.get_station_logos_local();
 				Assert.Equal(3, stations.station_logos.Images.Count);
 			}
@@ -199,12 +221,14 @@ namespace MiastoMuzyki.Tests
 				Thread.Sleep(500);
 				Assert.Same(st, Static<StacjaForm>("stacja"));
 
-				// what is playing cannot be read: the station plays all the same
+				// what is playing cannot be read: the station plays all the same, and its reload keeps eight lines
 				Click(st, "menu_left");
 				dev.Server.Stop();
 				dev.Log();
-				dev.Open(2);
+				StacjaForm osiedle = dev.Open(2);
 				Assert.Contains("wmp: URL http://stream.osiedle.example/pop.wma\nwmp: play\n", dev.Log());
+				OnUi(osiedle, () => Call(Field<System.Windows.Forms.Timer>(osiedle, "reload_stacja"), "OnTick", EventArgs.Empty));
+				Assert.Equal(8, Field<ArrayList>(osiedle, "wt").Count);
 			}
 		}
 
@@ -231,6 +255,17 @@ namespace MiastoMuzyki.Tests
 				Until(() => Field<string>(st, "wykonawca_cur") == "Ola Wiśniewska");
 				Assert.Equal("Zielone światło", Field<string>(st, "plyta_cur"));
 				Assert.Equal("10:03   Ola Wiśniewska - Zielone światło", Field<ArrayList>(st, "wt")[2]);
+
+				// two songs only: the screen keeps the current one
+				stations_details details = Field<stations_details>(st, "stationDetails");
+				OnUi(st, () =>
+				{
+					foreach (ArrayList a in new[] { details.wykonawca_arr, details.tytul_arr, details.plyta_arr, details.plyta_rok_wydania_arr, details.okladka_arr, details.start_arr })
+						a.RemoveRange(2, a.Count - 2);
+					st.Refresh();
+					return null;
+				});
+				Assert.Equal("Ola Wiśniewska", Field<string>(st, "wykonawca_cur"));
 			}
 		}
 
@@ -418,6 +453,10 @@ namespace MiastoMuzyki.Tests
 				Assert.Equal(ScreenOrientation.Angle90, SystemSettings.ScreenOrientation);
 				Tap(st);
 				Assert.Equal(ScreenOrientation.Angle0, SystemSettings.ScreenOrientation);
+				// a paint more: still one handler for the tap
+				OnUi(st, () => { st.Refresh(); return null; });
+				EventHandlerList events = (EventHandlerList)typeof(Component).GetProperty("Events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(st);
+				Assert.Single(events[typeof(Control).GetField("ClickEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)].GetInvocationList());
 
 				System.Windows.Forms.Timer timer = Field<System.Windows.Forms.Timer>(st, "resize_timer");
 				Assert.Equal(6000, timer.Interval);

@@ -49,9 +49,12 @@ namespace SmartDeviceProject1
 
         private void label(PaintEventArgs e, int y, string text, Color color, int size)
         {
-            Font font = new Font("Tahoma", size, FontStyle.Regular);
-            SizeF size1 = e.Graphics.MeasureString(text, font);
-            e.Graphics.DrawString(text, font, new SolidBrush(color), (w - size1.Width) / 2, y);
+            using (Font font = new Font("Tahoma", size, FontStyle.Regular))
+            using (SolidBrush brush = new SolidBrush(color))
+            {
+                SizeF size1 = e.Graphics.MeasureString(text, font);
+                e.Graphics.DrawString(text, font, brush, (w - size1.Width) / 2, y);
+            }
         }
 
         public void KillMe(object o, EventArgs e)

@@ -145,6 +145,13 @@ namespace SmartDeviceProject1
 					update_progressbar(100);
 				}
             }
+            catch (WebException)	//serwer przestal odpowiadac w trakcie pobierania listy
+            {
+				CloseSplash();
+				MessageBox.Show(err_msg_srb, err_lbl, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+				exit = true;
+				Application.Exit();
+            }
             catch (Exception)
             {
             }

@@ -102,6 +102,8 @@ namespace SmartDeviceProject1
                 
                 var rectf = new RectangleF(x, y, size1.Width, size1.Height);
                 e.Graphics.DrawString(text, font, solidBrush, rectf);
+                solidBrush.Dispose();
+                font.Dispose();
             
         }
         private void logo(PaintEventArgs e)
@@ -110,6 +112,7 @@ namespace SmartDeviceProject1
             int x = (w-bm.Width) / 2;
             int y = (h-bm.Height) / 2;
             e.Graphics.DrawImage(bm, x, y);
+            bm.Dispose();
         }
         public void KillMe(object o, EventArgs e)
         {

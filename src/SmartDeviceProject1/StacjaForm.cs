@@ -378,7 +378,7 @@ namespace SmartDeviceProject1
       
 		protected override void OnPaint(System.Windows.Forms.PaintEventArgs e) 
 		{
-			if (stationDetails.tytul_arr.Count == 0) 
+			if (stationDetails.tytul_arr.Count < 3) 
 			{
 				plyta_cur = plyta_cur_tmp; 
 				wykonawca_cur = wykonawca_cur_tmp; 
@@ -448,6 +448,10 @@ namespace SmartDeviceProject1
 				catch (Exception ep)
 				{
 				}
+				large.Dispose();
+				white2.Dispose();
+				gold2.Dispose();
+				this.Click -= new System.EventHandler(this.StacjaForm_Click);
 				this.Click += new System.EventHandler(this.StacjaForm_Click);
 			} 
 			else 
@@ -863,9 +867,18 @@ namespace SmartDeviceProject1
 					catch (Exception ep)
 					{
 					}
+					large.Dispose();
+					white2.Dispose();
+					gold2.Dispose();
+					this.Click -= new System.EventHandler(this.StacjaForm_Click);
 					this.Click += new System.EventHandler(this.StacjaForm_Click);
 				}
 			}
+
+			bold.Dispose();
+			regular.Dispose();
+			white.Dispose();
+			gold.Dispose();
 
 			try 
 			{
@@ -1385,6 +1398,7 @@ namespace SmartDeviceProject1
          } 
          else 
          {
+				wykonawca_tytul_text_clear();
 				wykonawca_tytul_text();
 
 				try 

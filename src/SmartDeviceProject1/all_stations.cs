@@ -85,6 +85,7 @@ namespace SmartDeviceProject1
 
             XmlTextReader reader = new XmlTextReader(URLstring);
 			
+            using (reader)
             while (reader.Read())
             {
                 if (reader.IsEmptyElement)
@@ -161,6 +162,7 @@ namespace SmartDeviceProject1
 			
 			XmlTextReader reader = new XmlTextReader(URLstring);
 			
+			using (reader)
 			while (reader.Read())
 			{
 				if (reader.IsEmptyElement)
@@ -221,7 +223,6 @@ namespace SmartDeviceProject1
 					bmp = new Bitmap(mystream);
 					nazwa = src + plik;
 					bmp.Save(nazwa, System.Drawing.Imaging.ImageFormat.Png);
-					bmp.Dispose();
 				}
 			}
 			catch (Exception)
@@ -229,6 +230,10 @@ namespace SmartDeviceProject1
 			}
 			finally
 			{
+				if (bmp != null)
+				{
+					bmp.Dispose();
+				}
 				if (mystream != null)
 				{
 					mystream.Close();
@@ -244,6 +249,7 @@ namespace SmartDeviceProject1
 		{
 			
 			new_sids.Clear();
+			isthesame = true;
 			ArrayList sids_local = new ArrayList();
 
 			if (!Directory.Exists(src) || (Directory.GetFiles(src).Length == 0) )
@@ -357,7 +363,10 @@ namespace SmartDeviceProject1
 			{
 				if (File.Exists(src + sfile))
 				{
-					bmp = new Bitmap(src + sfile);
+					using (Bitmap plik = new Bitmap(src + sfile))	//kopia, aby plik nie pozostal zablokowany
+					{
+						bmp = new Bitmap(plik);
+					}
 				}
 				else
 				{

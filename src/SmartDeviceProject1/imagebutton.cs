@@ -51,6 +51,7 @@ namespace SmartDeviceProject1
             }
 
             g.FillRectangle(b, ClientRectangle);
+            b.Dispose();
 
 
 
@@ -71,6 +72,7 @@ namespace SmartDeviceProject1
                 ImageAttributes image_attr = new ImageAttributes();
                 image_attr.SetColorKey(BackgroundImageColor(image_up), BackgroundImageColor(image_up));
                 g.DrawImage(image_up, rect, 0, 0, image_up.Width, image_up.Height, GraphicsUnit.Pixel, image_attr);
+                image_attr.Dispose();
             }
 
             if (bPushed)
@@ -86,10 +88,12 @@ namespace SmartDeviceProject1
                 ImageAttributes image_attr = new ImageAttributes();
                 image_attr.SetColorKey(BackgroundImageColor(image_down), BackgroundImageColor(image_down));
                 g.DrawImage(image_down, rect, 0, 0, image_down.Width, image_down.Height, GraphicsUnit.Pixel, image_attr);
+                image_attr.Dispose();
             }
 
             // flip the bitmap to the screen 
             e.Graphics.DrawImage(m_bmpOffscreen, 0, 0);
+            g.Dispose();
 
             base.OnPaint(e);
 
@@ -114,8 +118,10 @@ namespace SmartDeviceProject1
         private Color BackgroundImageColor(Image image)
         {
 
-            Bitmap bmp = new Bitmap(image);
-            return bmp.GetPixel(0, 0);
+            using (Bitmap bmp = new Bitmap(image))
+            {
+                return bmp.GetPixel(0, 0);
+            }
         }
         
 

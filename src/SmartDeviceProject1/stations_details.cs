@@ -59,6 +59,7 @@ namespace SmartDeviceProject1
 
                 XmlTextReader reader = new XmlTextReader(URLstring);
                 reader.XmlResolver = null;
+                using (reader)
                 while (reader.Read())
                 {
                     if ((reader.IsStartElement()) & (reader.Name == "poz"))
