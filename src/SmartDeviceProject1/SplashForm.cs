@@ -11,11 +11,12 @@ namespace SmartDeviceProject1
         int w = Screen.PrimaryScreen.Bounds.Width;
         int h = Screen.PrimaryScreen.Bounds.Height;
         int menu_height = SystemInformation.MenuHeight;
+        System.Windows.Forms.Timer myTimer;
         
         public SplashForm()
         {
             
-            System.Windows.Forms.Timer myTimer = new System.Windows.Forms.Timer();
+            myTimer = new System.Windows.Forms.Timer();
             myTimer.Interval = 500;
             myTimer.Tick += new EventHandler(stimer_Tick);
             myTimer.Enabled = true;
@@ -116,6 +117,7 @@ namespace SmartDeviceProject1
         }
         public void KillMe(object o, EventArgs e)
         {
+            myTimer.Enabled = false;
             Close();
             Dispose();
         }
